@@ -1,10 +1,8 @@
 using System;
 using System.Collections.Generic;
-using HaokeControl.Slider;
 using System.Collections.ObjectModel;using System.ComponentModel;
 using System.Windows.Data;
 using System.Globalization;
-using HaokeControl.Expander;
 using System.Windows.Controls;
 using System.Windows;
 using System.Windows.Media.Animation;

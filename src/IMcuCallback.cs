@@ -1,0 +1,10 @@
+namespace TorbeLio
+{
+    /// <summary>
+    /// What a channel reports back to its window; the main window implements it.
+    /// </summary>
+    public interface IMcuCallback
+    {
+        void GridChaeUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser);
+    }
+}
