@@ -50,9 +50,8 @@ namespace TorbeLio
 
         public static void setMcuTyep(int mcuType)
         {
-            // Only values above MCUTYPE_MAX are rejected; MCUTYPE_MAX itself and negative numbers
-            // still get cast and stored.
-            if (mcuType > (int)MCUTYPE.MCUTYPE_MAX)
+            // Values outside 0 to MCUTYPE_MAX - 1 are rejected and leave the type as it was.
+            if (mcuType < 0 || mcuType >= (int)MCUTYPE.MCUTYPE_MAX)
             {
                 return;
             }

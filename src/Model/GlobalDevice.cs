@@ -182,11 +182,12 @@ namespace TorbeLio.Model
             {
                 if (seldScene != value)
                 {
-                    // Old selection is cleared first; setting -1 or 0 then clears the flag without
-                    // storing the new value, so seldScene keeps its old number.
+                    // Old selection is cleared first; setting -1 or 0 leaves seldScene at -1,
+                    // no scene selected.
                     if (seldScene != -1)
                     {
                         Scenes[seldScene - 1].IsSelected = 0;
+                        seldScene = -1;
                         PropertyChanged(this, new PropertyChangedEventArgs("Scenes"));
                     }
 
