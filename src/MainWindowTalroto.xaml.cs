@@ -183,7 +183,6 @@ namespace TorbeLio
             if (linkNo != curChannel.LinkNo)
             {
                 curChannel.linkToOther(linkNo < 0 ? null : channels[linkNo], true);
-                showBand();
             }
         }
 
