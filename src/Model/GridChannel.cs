@@ -249,7 +249,7 @@ namespace TorbeLio.Model
                     linkedChanel.HiPassFreq = this.hiPassFreq;
                     linkedChanel.HiSlopeIndex = this.hiSlopeIndex;
                     linkedChanel.LowPassFreq = this.lowPassFreq;
-                    linkedChanel.lowSlopeIndex = this.lowSlopeIndex;
+                    linkedChanel.LowSlopeIndex = this.lowSlopeIndex;
                     switch (this.linkNo)
                     {
                         case 0:

@@ -76,6 +76,8 @@ namespace TorbeLio.Tests
             Assert.Equal(new byte[] { 0, 45, 0, 200, 20 }, new[] { data.inEqState3[3].FreqH, data.inEqState3[3].FreqL,
                 data.inEqState3[3].GainH, data.inEqState3[3].GainL, data.inEqState3[3].Peaking_Q });
             Assert.Equal(130, data.chEqState3[4].GainL);
+            // The partner's setters write this channel's own slots too; its low slope ends there.
+            Assert.Equal(3, data.lowSlope2.SlopeValue);
 
             // Gain edits follow the link while it stands, and stop when it is undone.
             a.VolGain = 3;
