@@ -237,19 +237,19 @@ namespace TorbeLio.Model
                 {
                     // Reaches oriLink on the partner with isInversion false, so the back-link is
                     // set without recursing a second time.
-                    linkedChanel.linkToOther(this, false);
+                    linkedChannel.linkToOther(this, false);
                     // CopyTo copies values into the partner's existing arrays, so the two channels
                     // do not end up sharing array instances.
-                    this.gains.CopyTo(linkedChanel.Gains, 0);
-                    this.eqs.CopyTo(linkedChanel.Eqs, 0);
-                    this.freqs.CopyTo(linkedChanel.Freqs, 0);
-                    linkedChanel.IsMute = this.isMute;
+                    this.gains.CopyTo(linkedChannel.Gains, 0);
+                    this.eqs.CopyTo(linkedChannel.Eqs, 0);
+                    this.freqs.CopyTo(linkedChannel.Freqs, 0);
+                    linkedChannel.IsMute = this.isMute;
 
-                    linkedChanel.VolGain = this.volGain;
-                    linkedChanel.HiPassFreq = this.hiPassFreq;
-                    linkedChanel.HiSlopeIndex = this.hiSlopeIndex;
-                    linkedChanel.LowPassFreq = this.lowPassFreq;
-                    linkedChanel.LowSlopeIndex = this.lowSlopeIndex;
+                    linkedChannel.VolGain = this.volGain;
+                    linkedChannel.HiPassFreq = this.hiPassFreq;
+                    linkedChannel.HiSlopeIndex = this.hiSlopeIndex;
+                    linkedChannel.LowPassFreq = this.lowPassFreq;
+                    linkedChannel.LowSlopeIndex = this.lowSlopeIndex;
                     switch (this.linkNo)
                     {
                         case 0:
@@ -257,63 +257,63 @@ namespace TorbeLio.Model
                                 // The cast truncates the float gain toward zero, and a negative
                                 // level wraps as a byte in an unchecked context. For example, -60
                                 // gives 196.
-                                commonData.settingData.ch1Level = (byte)linkedChanel.VolGain;
+                                commonData.settingData.ch1Level = (byte)linkedChannel.VolGain;
                                 UISetHiLoFreqAndSlope(ref commonData.settingData.highFreq1, ref commonData.settingData.highSlope1,
                                     ref commonData.settingData.lowFreq1, ref commonData.settingData.lowSlope1);
                                 UISetEQParameter(ref commonData.settingData.chEqState1,ref commonData.settingData.inEqState1,
-										linkedChanel.Freqs, linkedChanel.Gains, linkedChanel.Eqs);
+										linkedChannel.Freqs, linkedChannel.Gains, linkedChannel.Eqs);
 
 
                                 break;
                             }
                         case 1:
                             {
-                                commonData.settingData.ch2Level = (byte)linkedChanel.VolGain;
+                                commonData.settingData.ch2Level = (byte)linkedChannel.VolGain;
                                 UISetHiLoFreqAndSlope(ref commonData.settingData.highFreq2, ref commonData.settingData.highSlope2,
                                     ref commonData.settingData.lowFreq2, ref commonData.settingData.lowSlope2);
                                 UISetEQParameter(ref commonData.settingData.chEqState2,ref commonData.settingData.inEqState2,
-										linkedChanel.Freqs, linkedChanel.Gains, linkedChanel.Eqs);
+										linkedChannel.Freqs, linkedChannel.Gains, linkedChannel.Eqs);
 
                                 break;
                             }
                         case 2:
                             {
-                                commonData.settingData.ch3Level = (byte)linkedChanel.VolGain;
+                                commonData.settingData.ch3Level = (byte)linkedChannel.VolGain;
                                 UISetHiLoFreqAndSlope(ref commonData.settingData.highFreq3, ref commonData.settingData.highSlope3,
                                     ref commonData.settingData.lowFreq3, ref commonData.settingData.lowSlope3);
                                 UISetEQParameter(ref commonData.settingData.chEqState3,ref commonData.settingData.inEqState3,
-										linkedChanel.Freqs, linkedChanel.Gains, linkedChanel.Eqs);
+										linkedChannel.Freqs, linkedChannel.Gains, linkedChannel.Eqs);
                                  
                                 break;
                             }
                         case 3:
                             {
-                                commonData.settingData.ch4Level = (byte)linkedChanel.VolGain;
+                                commonData.settingData.ch4Level = (byte)linkedChannel.VolGain;
                                 UISetHiLoFreqAndSlope(ref commonData.settingData.highFreq4, ref commonData.settingData.highSlope4,
                                     ref commonData.settingData.lowFreq4, ref commonData.settingData.lowSlope4);
                                 UISetEQParameter(ref commonData.settingData.chEqState4, ref commonData.settingData.inEqState4,
-										linkedChanel.Freqs, linkedChanel.Gains, linkedChanel.Eqs);
+										linkedChannel.Freqs, linkedChannel.Gains, linkedChannel.Eqs);
                                  
                                 break;
                             }
                         case 4:
                             {
-                                commonData.settingData.ch5Level = (byte)linkedChanel.VolGain;
+                                commonData.settingData.ch5Level = (byte)linkedChannel.VolGain;
                                 UISetHiLoFreqAndSlope(ref commonData.settingData.highFreq5, ref commonData.settingData.highSlope5,
                                     ref commonData.settingData.lowFreq5, ref commonData.settingData.lowSlope5);
                                 UISetEQParameter(ref commonData.settingData.chEqState5, ref commonData.settingData.inEqState5,
-										linkedChanel.Freqs, linkedChanel.Gains, linkedChanel.Eqs);
+										linkedChannel.Freqs, linkedChannel.Gains, linkedChannel.Eqs);
 
                                 break;
                             }
                         case 5:
                             {
-                                commonData.settingData.ch6Level = (byte)linkedChanel.VolGain;
+                                commonData.settingData.ch6Level = (byte)linkedChannel.VolGain;
                                 UISetHiLoFreqAndSlope(ref commonData.settingData.highFreq6, ref commonData.settingData.highSlope6,
                                     ref commonData.settingData.lowFreq6, ref commonData.settingData.lowSlope6);
 
                                 UISetEQParameter(ref commonData.settingData.chEqState6, ref commonData.settingData.inEqState6,
-										linkedChanel.Freqs, linkedChanel.Gains, linkedChanel.Eqs);
+										linkedChannel.Freqs, linkedChannel.Gains, linkedChannel.Eqs);
 
                                 break;
                             }
@@ -333,17 +333,17 @@ namespace TorbeLio.Model
             if (ch != null)
             {
                 this.linkNo = ch.ChannelNo;
-                linkedChanel = ch;
+                linkedChannel = ch;
                 if (isInversion)
-                    linkedChanel.oriLink(this, false);
+                    linkedChannel.oriLink(this, false);
                 
             }
             else
             {
-                if (isInversion && linkedChanel != null)
-                    linkedChanel.linkToOther(null,false);
+                if (isInversion && linkedChannel != null)
+                    linkedChannel.linkToOther(null,false);
                 linkNo = -1;
-                linkedChanel = null;
+                linkedChannel = null;
             }
         }
 
@@ -402,9 +402,9 @@ namespace TorbeLio.Model
                     if (value > 9) value = 9;
                     Eqs[band] = value;
                     PropertyChanged(this, new PropertyChangedEventArgs("Eqs"));
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.Eqs[band] = value;
+                        linkedChannel.Eqs[band] = value;
                     }
 
                     qValues = Eqs;
@@ -418,9 +418,9 @@ namespace TorbeLio.Model
                     if (value > 20000) value = 20000;
                     Freqs[band] =(int)value;
                     PropertyChanged(this, new PropertyChangedEventArgs("Freqs"));
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.Freqs[band] = (int)value;
+                        linkedChannel.Freqs[band] = (int)value;
                     }
                     freqs = Freqs;
                 }
@@ -433,9 +433,9 @@ namespace TorbeLio.Model
                     if (value < -15) value = -15;
                     Gains[band] = value;
                     PropertyChanged(this, new PropertyChangedEventArgs("Gains"));
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.Gains[band] = value;
+                        linkedChannel.Gains[band] = value;
                     }
                     gains = Gains;
                 }
@@ -494,7 +494,7 @@ namespace TorbeLio.Model
                                           freqs, gains, qValues);
                     break;
             }
-             if (linkedChanel != null)
+             if (linkedChannel != null)
              {
                 switch (linkNo )
                 {
@@ -553,11 +553,11 @@ namespace TorbeLio.Model
             // Saves the zeroed array as lastGains, so a later restore brings back flat gains and
             // not the earlier curve.
             lastGains = gains;
-            if (linkedChanel != null)
+            if (linkedChannel != null)
             {
                 // Shares the same gains array instance with the linked channel, so later in-place
                 // band edits on either one affect both.
-                linkedChanel.Gains = Gains;
+                linkedChannel.Gains = Gains;
             }
 			
         }
@@ -569,7 +569,7 @@ namespace TorbeLio.Model
         /// </summary>
         public void restoreEq()
         {
-            if (isBypaeEQ == 1)
+            if (isBypassEQ == 1)
             {
                 lastGains = gains;
                 Gains = new float[BAND_MAX];
@@ -580,9 +580,9 @@ namespace TorbeLio.Model
             }
 
             syncLinkChData(null, gains, null);
-            if (linkedChanel != null)
+            if (linkedChannel != null)
             {
-                linkedChanel.Gains = Gains;
+                linkedChannel.Gains = Gains;
             }
         }
 
@@ -652,9 +652,9 @@ namespace TorbeLio.Model
                 {
                     volGain = value;
                     PropertyChanged(this, new PropertyChangedEventArgs("VolGain"));
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.VolGain = value;
+                        linkedChannel.VolGain = value;
                     }
                 }
             }
@@ -699,16 +699,16 @@ namespace TorbeLio.Model
             }
         }
 
-        private GridChannel linkedChanel;
-        int isBypaeEQ = 0;
+        private GridChannel linkedChannel;
+        int isBypassEQ = 0;
         public int IsBypassEQ
         {
-            get { return isBypaeEQ; }
+            get { return isBypassEQ; }
             set
             {
-                if (isBypaeEQ != value)
+                if (isBypassEQ != value)
                 {
-                    isBypaeEQ = value;
+                    isBypassEQ = value;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("IsBypassEQ"));
@@ -857,11 +857,11 @@ namespace TorbeLio.Model
                         PropertyChanged(this, new PropertyChangedEventArgs("HiPassFreq"));
                     }
 
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {                        
                         // Writes the partner's field directly, with no notification. The partner's
                         // view refreshes through refreshGrid_Splite.
-                        linkedChanel.hiPassFreq = value;
+                        linkedChannel.hiPassFreq = value;
                         // UISetHiLoFreqAndSlope reads this channel's fields into the partner's
                         // slots, which works because both now hold the same value.
                         UISetLinkedChHiLoFreq(linkNo);
@@ -892,9 +892,9 @@ namespace TorbeLio.Model
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("LowPassFreq"));
                     }
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.lowPassFreq = value;
+                        linkedChannel.lowPassFreq = value;
                         UISetLinkedChHiLoFreq(linkNo);
                     }
                 }
@@ -915,9 +915,9 @@ namespace TorbeLio.Model
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("HiSlopeIndex"));
                     }
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.hiSlopeIndex = value;
+                        linkedChannel.hiSlopeIndex = value;
                         UISetLinkedChHiLoFreq(linkNo);
                     }
                 }
@@ -952,9 +952,9 @@ namespace TorbeLio.Model
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("LowSlopeIndex"));
                     }
-                    if (linkedChanel != null)
+                    if (linkedChannel != null)
                     {
-                        linkedChanel.lowSlopeIndex = value;
+                        linkedChannel.lowSlopeIndex = value;
                         UISetLinkedChHiLoFreq(linkNo);
                     }
                 }
