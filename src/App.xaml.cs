@@ -8,7 +8,7 @@ namespace TorbeLio
     public partial class App : Application
     {
         /// <summary>
-        /// Device models the tool can drive; the numeric values are what setMcuTyep accepts, and
+        /// Device models the tool can drive; the numeric values are what setMcuType accepts, and
         /// MCUTYPE_MAX marks the end of the range.
         /// </summary>
         public enum MCUTYPE
@@ -48,7 +48,7 @@ namespace TorbeLio
             return mType;
         }
 
-        public static void setMcuTyep(int mcuType)
+        public static void setMcuType(int mcuType)
         {
             // Values outside 0 to MCUTYPE_MAX - 1 are rejected and leave the type as it was.
             if (mcuType < 0 || mcuType >= (int)MCUTYPE.MCUTYPE_MAX)

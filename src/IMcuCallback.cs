@@ -5,6 +5,6 @@ namespace TorbeLio
     /// </summary>
     public interface IMcuCallback
     {
-        void GridChaeUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser);
+        void GridChUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser);
     }
 }

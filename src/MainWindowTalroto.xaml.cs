@@ -36,7 +36,7 @@ namespace TorbeLio
             for (int i = 0; i < channels.Length; i++)
             {
                 channels[i] = new GridChannel(i, this);
-                GridChaeUIUpdateCarSpeaker(i, 0, 0, false);
+                GridChUIUpdateCarSpeaker(i, 0, 0, false);
                 linkBox.Items.Add("CH" + (i + 1));
             }
             strips.ItemsSource = channels;
@@ -50,7 +50,7 @@ namespace TorbeLio
             selectChannel(channels[0]);
         }
 
-        public void GridChaeUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser)
+        public void GridChUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser)
         {
             GridChannel ch = channels[chNo];
             ch.SpeakerName = ((string[])FindResource("speaker_names"))[ch.SpeakerSelectIndex];
@@ -83,12 +83,12 @@ namespace TorbeLio
             dict.Source = new Uri(lang, UriKind.Relative);
             Application.Current.Resources.MergedDictionaries[0] = dict;
 
-            device.switchLangage();
+            device.switchLanguage();
             device.InputSrcNo = device.InputSrcNo;
             foreach (GridChannel ch in channels)
             {
-                ch.switchLangage();
-                GridChaeUIUpdateCarSpeaker(ch.ChannelNo, ch.getSpeakerPos(), ch.getSpeakerType(), false);
+                ch.switchLanguage();
+                GridChUIUpdateCarSpeaker(ch.ChannelNo, ch.getSpeakerPos(), ch.getSpeakerType(), false);
             }
             selectChannel(curChannel);
         }
@@ -204,14 +204,14 @@ namespace TorbeLio
             int band = bandBox.SelectedIndex;
             float value;
             int freq = (int)freqConvert.ConvertBack(freqText.Text, typeof(int), null, CultureInfo.CurrentCulture);
-            curChannel.invalidata(GridChannel.UPTYPE.FREQ, band, freq);
+            curChannel.invalidate(GridChannel.UPTYPE.FREQ, band, freq);
             if (float.TryParse(gainText.Text, out value))
             {
-                curChannel.invalidata(GridChannel.UPTYPE.GAIN, band, value);
+                curChannel.invalidate(GridChannel.UPTYPE.GAIN, band, value);
             }
             if (float.TryParse(qText.Text, out value))
             {
-                curChannel.invalidata(GridChannel.UPTYPE.EQ, band, value);
+                curChannel.invalidate(GridChannel.UPTYPE.EQ, band, value);
             }
             showBand();
         }

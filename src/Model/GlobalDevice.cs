@@ -61,7 +61,7 @@ namespace TorbeLio.Model
         /// <summary>
         /// Re-raising EqArgs and Scenes makes bindings fetch text again in the new language.
         /// </summary>
-        public void switchLangage()
+        public void switchLanguage()
         {
             PropertyChanged(this, new PropertyChangedEventArgs("EqArgs"));
 

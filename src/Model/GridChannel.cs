@@ -94,7 +94,7 @@ namespace TorbeLio.Model
            speakerPos = speakerPosArray[index];
            speakerType = speakerTypeArray[index];
            SpeakerSelectIndex = index;
-           mCbk.GridChaeUIUpdateCarSpeaker(ChannelNo, speakerPos, speakerType, true);
+           mCbk.GridChUIUpdateCarSpeaker(ChannelNo, speakerPos, speakerType, true);
         }
 
         /// <summary>
@@ -122,7 +122,7 @@ namespace TorbeLio.Model
                     break;
                 }
             }
-            mCbk.GridChaeUIUpdateCarSpeaker(ChannelNo, speakerPos, speakerType, false);
+            mCbk.GridChUIUpdateCarSpeaker(ChannelNo, speakerPos, speakerType, false);
         }
 
         public byte getSpeakerType()
@@ -359,7 +359,7 @@ namespace TorbeLio.Model
         /// The single-property event for ALL falls through as "Gains", so ALL raises Gains twice
         /// along with Freqs and Eqs.
         /// </summary>
-        public void invalidata(UPTYPE type)
+        public void invalidate(UPTYPE type)
         {
             string name = "Gains";
             if (type == UPTYPE.EQ) name = "Eqs";
@@ -377,7 +377,7 @@ namespace TorbeLio.Model
 
         public void forceFreshEQ(int chno)
         {   
-            invalidata(UPTYPE.ALL);
+            invalidate(UPTYPE.ALL);
         }
 
         /// <summary>
@@ -386,7 +386,7 @@ namespace TorbeLio.Model
         /// is written to the device. An unchanged value writes nothing. PropertyChanged must have a
         /// subscriber or these raises throw.
         /// </summary>
-        public void invalidata(UPTYPE type, int band, float value)
+        public void invalidate(UPTYPE type, int band, float value)
         {
             float[] qValues = null;
             int[] freqs = null;
@@ -590,7 +590,7 @@ namespace TorbeLio.Model
         /// Re-raises the properties whose displayed text depends on language so bound views
         /// refresh.
         /// </summary>
-        public void switchLangage()
+        public void switchLanguage()
         {
             if (PropertyChanged != null)
             {

@@ -11,7 +11,7 @@ namespace TorbeLio.Tests
         List<string> reports = new List<string>();
         List<string> changed = new List<string>();
 
-        void IMcuCallback.GridChaeUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser)
+        void IMcuCallback.GridChUIUpdateCarSpeaker(int chNo, byte pos, byte type, bool isUser)
         {
             reports.Add(chNo + ":" + pos + ":" + type + ":" + isUser);
         }
@@ -49,10 +49,10 @@ namespace TorbeLio.Tests
         {
             GridChannel a = make(1);
             GridChannel b = make(2);
-            a.invalidata(GridChannel.UPTYPE.GAIN, 3, 5);
-            a.invalidata(GridChannel.UPTYPE.GAIN, 25, -2);
-            a.invalidata(GridChannel.UPTYPE.EQ, 3, 2);
-            a.invalidata(GridChannel.UPTYPE.FREQ, 3, 45);
+            a.invalidate(GridChannel.UPTYPE.GAIN, 3, 5);
+            a.invalidate(GridChannel.UPTYPE.GAIN, 25, -2);
+            a.invalidate(GridChannel.UPTYPE.EQ, 3, 2);
+            a.invalidate(GridChannel.UPTYPE.FREQ, 3, 45);
             a.IsMute = 1;
             a.VolGain = 5;
             a.HiPassFreq = 300;
@@ -96,27 +96,27 @@ namespace TorbeLio.Tests
             GridChannel b = make(4);
             a.linkToOther(b, true);
 
-            a.invalidata(GridChannel.UPTYPE.GAIN, 3, 20);
+            a.invalidate(GridChannel.UPTYPE.GAIN, 3, 20);
             Assert.Equal(10, a.Gains[3]);
             Assert.Equal(10, b.Gains[3]);
             Assert.Equal(0, data.inEqState4[3].GainH);
             Assert.Equal(250, data.inEqState4[3].GainL);
             Assert.Equal(250, data.inEqState5[3].GainL);
 
-            a.invalidata(GridChannel.UPTYPE.GAIN, 25, -20);
+            a.invalidate(GridChannel.UPTYPE.GAIN, 25, -20);
             Assert.Equal(-15, b.Gains[25]);
-            a.invalidata(GridChannel.UPTYPE.FREQ, 25, 30000);
+            a.invalidate(GridChannel.UPTYPE.FREQ, 25, 30000);
             Assert.Equal(20000, b.Freqs[25]);
             Assert.Equal(0x4E, data.chEqState4[4].FreqH);
             Assert.Equal(0x20, data.chEqState5[4].FreqL);
-            a.invalidata(GridChannel.UPTYPE.FREQ, 0, 5);
+            a.invalidate(GridChannel.UPTYPE.FREQ, 0, 5);
             Assert.Equal(20, a.Freqs[0]);
             Assert.Equal(20, data.inEqState4[0].FreqL);
 
-            a.invalidata(GridChannel.UPTYPE.EQ, 1, 0);
+            a.invalidate(GridChannel.UPTYPE.EQ, 1, 0);
             Assert.Equal(0.1f, b.Eqs[1]);
             Assert.Equal(1, data.inEqState5[1].Peaking_Q);
-            a.invalidata(GridChannel.UPTYPE.EQ, 1, 50);
+            a.invalidate(GridChannel.UPTYPE.EQ, 1, 50);
             Assert.Equal(9, a.Eqs[1]);
             Assert.Equal(90, data.inEqState4[1].Peaking_Q);
         }
@@ -146,9 +146,9 @@ namespace TorbeLio.Tests
         public void ResetEqRestoresDefaultsAndWritesFlatGains()
         {
             GridChannel ch = make(6);
-            ch.invalidata(GridChannel.UPTYPE.GAIN, 2, 5);
-            ch.invalidata(GridChannel.UPTYPE.EQ, 2, 1);
-            ch.invalidata(GridChannel.UPTYPE.FREQ, 2, 33);
+            ch.invalidate(GridChannel.UPTYPE.GAIN, 2, 5);
+            ch.invalidate(GridChannel.UPTYPE.EQ, 2, 1);
+            ch.invalidate(GridChannel.UPTYPE.FREQ, 2, 33);
             Assert.Equal(200, data.inEqState7[2].GainL);
 
             ch.resetEQ();
@@ -163,8 +163,8 @@ namespace TorbeLio.Tests
         public void BypassGoesFlatAndBringsTheCurveBack()
         {
             GridChannel ch = make(7);
-            ch.invalidata(GridChannel.UPTYPE.GAIN, 4, 6);
-            ch.invalidata(GridChannel.UPTYPE.GAIN, 30, -3);
+            ch.invalidate(GridChannel.UPTYPE.GAIN, 4, 6);
+            ch.invalidate(GridChannel.UPTYPE.GAIN, 30, -3);
 
             ch.IsBypassEQ = 1;
             ch.restoreEq();
