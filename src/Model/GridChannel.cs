@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
-using System.Collections.ObjectModel;using System.ComponentModel;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
 using System.Windows.Data;
 using System.Globalization;
 using System.Windows.Controls;
@@ -106,8 +107,7 @@ namespace TorbeLio.Model
         {
             speakerPos = pos;
             speakerType = type;
-            int len = speakerTypeArray.Length;
-            for (int i = 0; i < len; i++)
+            for (int i = 0; i < speakerTypeArray.Length; i++)
             {
                 if (speakerPos == 0 || speakerType == 0)
                 {
@@ -851,7 +851,7 @@ namespace TorbeLio.Model
                     // Values below 20 Hz become 0. The raw value is still what gets copied to the
                     // linked channel.
                     if (value < 20) value = 0;   //20以下过滤掉
-                    hiPassFreq = (int)value;
+                    hiPassFreq = value;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("HiPassFreq"));
@@ -887,7 +887,7 @@ namespace TorbeLio.Model
                         Console.WriteLine("\n value:" + value + " hiPassFreq:" + hiPassFreq);
                         value = hiPassFreq;
                     }
-                    lowPassFreq = (int)value;
+                    lowPassFreq = value;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("LowPassFreq"));
@@ -910,7 +910,7 @@ namespace TorbeLio.Model
             {
                 if (hiSlopeIndex != value)
                 {
-                    hiSlopeIndex = (int)value;
+                    hiSlopeIndex = value;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("HiSlopeIndex"));
@@ -947,7 +947,7 @@ namespace TorbeLio.Model
                 // Compares against the property rather than the field. This reads the same value.
                 if (LowSlopeIndex != value)
                 {
-                    lowSlopeIndex = (int)value;
+                    lowSlopeIndex = value;
                     if (PropertyChanged != null)
                     {
                         PropertyChanged(this, new PropertyChangedEventArgs("LowSlopeIndex"));
