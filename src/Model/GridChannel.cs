@@ -848,8 +848,7 @@ namespace TorbeLio.Model
             {
                 if (hiPassFreq != value)
                 {
-                    // Values below 20 Hz become 0. The raw value is still what gets copied to the
-                    // linked channel.
+                    // Values below 20 Hz become 0, here and on the linked channel.
                     if (value < 20) value = 0;   //20以下过滤掉
                     hiPassFreq = value;
                     if (PropertyChanged != null)
